@@ -153,7 +153,6 @@ namespace UnityEngine
         private readonly string[] shaderProperties;
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
-        // SetTexture stores any name, as the engine does.
         public Material(string name, params string[] shaderProperties)
         {
             this.name = name;
@@ -161,6 +160,7 @@ namespace UnityEngine
         }
 
         public bool HasProperty(string name) => shaderProperties.Contains(name);
+        // Stores any name, as the engine does.
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public Texture GetTexture(string name) => textures.GetValueOrDefault(name);
     }
