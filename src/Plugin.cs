@@ -76,8 +76,7 @@ namespace DrPepperReskin
             if (DrPepperTex == null) return;
             // FindObjectsOfTypeAll also returns inactive and asset-held renderers, so disabled
             // drinks and prefab materials are reskinned too.
-            var renderers = Resources.FindObjectsOfTypeAll<Renderer>();
-            foreach (var r in renderers)
+            foreach (var r in Resources.FindObjectsOfTypeAll<Renderer>())
                 TryReplaceTexture(r);
         }
 
@@ -86,8 +85,7 @@ namespace DrPepperReskin
             if (renderer == null || DrPepperTex == null) return;
             // sharedMaterials is read instead of materials, so the shared asset is edited in place
             // without per-renderer copies; every user of M_SportsDrink changes at once.
-            var mats = renderer.sharedMaterials;
-            foreach (var mat in mats)
+            foreach (var mat in renderer.sharedMaterials)
             {
                 // Ordinal prefix match also covers instance names such as "M_SportsDrink
                 // (Instance)" or variants with suffixes.
@@ -113,8 +111,7 @@ namespace DrPepperReskin
             {
                 // Passing true includes inactive children, so renderers on disabled parts of a
                 // spawned prefab are covered.
-                var children = go.GetComponentsInChildren<Renderer>(true);
-                foreach (var child in children)
+                foreach (var child in go.GetComponentsInChildren<Renderer>(true))
                     TryReplaceTexture(child);
             }
         }
